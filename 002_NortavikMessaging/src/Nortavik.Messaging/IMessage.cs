@@ -1,0 +1,7 @@
+namespace Nortavik.Messaging
+{
+	public interface IMessage
+	{
+		string CorrelationId { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+using Nortavik.Messaging;
+
+namespace Nortavik.PullConnect.Shared.JalvaVan.Events
+{
+    public class JalvaVanPropertyInfoUploaded : EventMessage
+    {
+        public string CustomerId { get; set; }
+        public string BatchId { get; set; }
+    }
+}

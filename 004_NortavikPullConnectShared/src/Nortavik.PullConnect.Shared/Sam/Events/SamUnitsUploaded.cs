@@ -1,0 +1,11 @@
+using Nortavik.Messaging;
+
+namespace Nortavik.PullConnect.Shared.Sam.Events
+{
+    public class SamUnitsUploaded : EventMessage
+    {
+        public string OrganizationId { get; set; }
+
+        public string BatchId { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Nortavik.PullConnect.Shared
+{
+    public enum FlowIdentifier
+    {
+        Unspecified,
+        JalvaVan,
+        Sam,
+        Bag
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace Nortavik.Serialization.MessagePack.Extensions;
+
+public static class SerializerCompressionLevelExtensions
+{
+    public static uint AsBrotliQuality(this SerializerCompressionLevel level)
+    {
+        return level switch
+        {
+            SerializerCompressionLevel.Fastest => 1,
+            SerializerCompressionLevel.Smallest => 11,
+            SerializerCompressionLevel.Optimal => 6,
+            _ => throw new NotImplementedException(
+                $"{nameof(SerializerCompressionLevel)}: {level} is not yet implemented in the {nameof(AsBrotliQuality)}() method.")
+        };
+    }
+}
