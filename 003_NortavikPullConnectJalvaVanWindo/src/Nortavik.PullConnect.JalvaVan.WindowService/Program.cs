@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Nortavik.PullConnect.JalvaVan.WindowService.Configuration;
 using Nortavik.PullConnect.JalvaVan.WindowService.Models;
 using Nortavik.PullConnect.JalvaVan.WindowService.Services;
 using Nortavik.Serialization.MessagePack;

@@ -75,7 +75,7 @@ namespace Nortavik.Vastgoeddata.Identity.Shared.Services
                     return identityServerToken;
                 }
 
-                var emptyFields = _identityServerOptions?.GetEmptyFields(includeOptionalFields: false);
+                var emptyFields = _identityServerOptions?.GetEmptyFields(strict: false);
                 if (emptyFields != null && emptyFields.Any())
                 {
                     _logger.LogError("Not all identityserveroptionfields are set: " + string.Join(",", emptyFields));

@@ -1,3 +1,5 @@
+[assembly: Nortavik.Messaging.MessageTrailContext("PullConnect", typeof(Nortavik.PullConnect.Shared.FlowIdentifier))]
+
 namespace Nortavik.PullConnect.Shared
 {
     public enum FlowIdentifier

@@ -8,9 +8,9 @@ public static class SerializerCompressionLevelExtensions
     {
         return level switch
         {
-            SerializerCompressionLevel.Fastest => 1,
-            SerializerCompressionLevel.Smallest => 11,
-            SerializerCompressionLevel.Optimal => 6,
+            SerializerCompressionLevel.FastestSpeed => 1,
+            SerializerCompressionLevel.HighestCompression => 11,
+            SerializerCompressionLevel.Default => 6,
             _ => throw new NotImplementedException(
                 $"{nameof(SerializerCompressionLevel)}: {level} is not yet implemented in the {nameof(AsBrotliQuality)}() method.")
         };

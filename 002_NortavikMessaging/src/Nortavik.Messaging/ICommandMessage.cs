@@ -1,0 +1,6 @@
+namespace Nortavik.Messaging
+{
+	public interface ICommandMessage : IMessage
+	{
+	}
+}

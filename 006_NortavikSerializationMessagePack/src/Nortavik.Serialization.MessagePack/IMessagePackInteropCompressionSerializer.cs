@@ -1,0 +1,8 @@
+using Nortavik.Serialization.MessagePack.Internals;
+
+namespace Nortavik.Serialization.MessagePack
+{
+    public interface IMessagePackInteropCompressionSerializer : IMessagePackCompressionSerializer
+    {
+    }
+}
