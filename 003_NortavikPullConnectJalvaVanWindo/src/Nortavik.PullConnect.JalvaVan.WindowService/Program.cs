@@ -70,8 +70,6 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
 
             services.AddTransient<ClientCredentialProvider>();
 
-            services.AddScoped<PullConnectClient>();
-
             services.AddScoped<SqlConnection>(CreateSqlConnection);
             services.AddScoped<IDbConnection, SqlConnection>();
 
