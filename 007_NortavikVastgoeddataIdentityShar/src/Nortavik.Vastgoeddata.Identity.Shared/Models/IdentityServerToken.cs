@@ -17,7 +17,7 @@ namespace Nortavik.Vastgoeddata.Identity.Shared.Models
         /// <returns></returns>
         public bool IsExpired()
         {
-            return (new DateTimeOffset(DateTime.UtcNow.AddMinutes(-5))).ToUnixTimeSeconds() > ExpiresAt;
+            return (new DateTimeOffset(DateTime.UtcNow.AddMinutes(5))).ToUnixTimeSeconds() > ExpiresAt;
         }
     }
 }
