@@ -5,7 +5,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 [ -d stubs/azurite/node_modules ] || npm ci --prefix stubs/azurite
-dotnet build Nortavik.PullConnect.JalvaVan.slnx -v q -nologo -clp:ErrorsOnly
+dotnet build Nortavik.PullConnect.JalvaVan.slnx -v q -nologo -clp:'ErrorsOnly;NoSummary'
 
 setting() { node -p "$1" ; }
 api_settings="require('./stubs/PullConnectApi/appsettings.json')"

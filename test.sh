@@ -4,5 +4,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 [ -d stubs/azurite/node_modules ] || npm ci --prefix stubs/azurite
-dotnet build Nortavik.PullConnect.JalvaVan.slnx -v q -nologo -clp:ErrorsOnly
+dotnet build Nortavik.PullConnect.JalvaVan.slnx -v q -nologo -clp:'ErrorsOnly;NoSummary'
 dotnet test Nortavik.PullConnect.JalvaVan.slnx --no-build
