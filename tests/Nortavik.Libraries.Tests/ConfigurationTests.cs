@@ -2,6 +2,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using Nortavik.Extensions.Vastgoeddata.Configuration;
+using Nortavik.Vastgoeddata.Identity.Shared.Clients;
+using Nortavik.Vastgoeddata.Identity.Shared.Clients.Interfaces;
 
 namespace Nortavik.Libraries.Tests;
 
@@ -23,6 +25,7 @@ public class ConfigurationTests
 
 		Assert.True(services.IsRegistered<IConfigureOptions<SampleOptions>>());
 		Assert.Equal("from configuration", services.BuildServiceProvider().GetRequiredService<IOptions<SampleOptions>>().Value.Value);
+		Assert.False(new ServiceCollection().AddSingleton<IIdentityServerClientFactory, IdentityServerClientFactory>().IsRegistered<IIdentityServerClient>());
 	}
 
 	[Fact]

@@ -17,7 +17,7 @@ namespace Nortavik.Extensions.Vastgoeddata.Configuration
 
         public static bool IsRegistered<T>(this IServiceCollection services)
         {
-            return services.FirstOrDefault(x => x.ServiceType.FullName.Contains(typeof(T).FullName)) != null;
+            return services.FirstOrDefault(x => x.ServiceType == typeof(T)) != null;
         }
     }
 }
