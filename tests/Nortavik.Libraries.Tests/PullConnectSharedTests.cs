@@ -14,6 +14,7 @@ public class PullConnectSharedTests
 		Assert.Equal("energienta8800/batch-b1/eenheden/sub-recordset-000012.bin.br", JalvaVanBlobPathFactory.GetSubRecordSetPath("b1", "eenheden", 12, ".bin.br"));
 		Assert.Equal("energienta8800/batch-b1/eenheden/.upload-statistics.json", JalvaVanBlobPathFactory.GetBatchStatisticPath("b1", "eenheden"));
 		Assert.Equal("sam/batch-b1/property-info/part_000003.json", SamBlobPathFactory.PropertyInfo.GetPath("b1", 3));
+		Assert.Equal("sam/batch-b1/api-response/message-bundle-export.json", SamBlobPathFactory.Api.GetMessageBundleExportPath("b1"));
 		Assert.Equal("bag/batch-b1/_upload-state.json", BagBlobPathFactory.GetUploadStatePath("b1"));
 		Assert.Equal("customer-acme", BlobContainerNameConverter.FormatContainerName("acme"));
 		Assert.True(PullConnectBlobTags.TryCreate(BlobTimeToLive.OneTimeUse, out var tag));

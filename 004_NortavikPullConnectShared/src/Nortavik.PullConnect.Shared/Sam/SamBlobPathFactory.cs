@@ -11,7 +11,7 @@ namespace Nortavik.PullConnect.Shared.Sam
         public static class Api
         {
             public static string GetMessageBundleExportPath(string batchId) =>
-                $"{RootFolder}/{BatchFolderPrefix}{batchId}/{ApiResponseFolder}/message-bundle-export\u200B.json";
+                $"{RootFolder}/{BatchFolderPrefix}{batchId}/{ApiResponseFolder}/message-bundle-export.json";
 
             public static string GetComplexesPolicyExportPath(string batchId) =>
                 $"{RootFolder}/{BatchFolderPrefix}{batchId}/{ApiResponseFolder}/complexes-policy-export.json";
