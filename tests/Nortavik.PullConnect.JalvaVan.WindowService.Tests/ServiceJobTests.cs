@@ -1,3 +1,4 @@
+using System.Data;
 using System.Net;
 using Azure.Storage.Blobs;
 using Microsoft.AspNetCore.Builder;
@@ -31,6 +32,10 @@ public class ServiceJobTests : IClassFixture<StandInsFixture>
 		await using var _ = api;
 		using var host = Program.CreateHostBuilder(_standIns.ServiceSettings(api,
 			$"--JalvaVan:ConnectionString=Server=127.0.0.1,{StandInsFixture.FreePort()};Encrypt=False;Connect Timeout=2;ConnectRetryCount=0")).Build();
+		using (var scope = host.Services.CreateScope())
+		{
+			Assert.Same(scope.ServiceProvider.GetRequiredService<SqlConnection>(), scope.ServiceProvider.GetRequiredService<IDbConnection>());
+		}
 
 		await Assert.ThrowsAsync<SqlException>(() => host.StartAsync());
 	}

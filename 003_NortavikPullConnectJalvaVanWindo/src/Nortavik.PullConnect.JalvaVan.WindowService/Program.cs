@@ -71,7 +71,7 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
             services.AddTransient<ClientCredentialProvider>();
 
             services.AddScoped<SqlConnection>(CreateSqlConnection);
-            services.AddScoped<IDbConnection, SqlConnection>();
+            services.AddScoped<IDbConnection>(provider => provider.GetRequiredService<SqlConnection>());
 
             services.AddScoped<Synchronizer>();
             services.AddScoped<JalvaVanRepository>();
