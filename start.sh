@@ -24,5 +24,5 @@ for port in "$azurite_port" "$sql_port" "$api_port"; do
 	for _ in $(seq 120); do (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null && break; sleep 0.5; done
 done
 
-cd 003_NortavikPullConnectJalvaVanWindo/src/Nortavik.PullConnect.JalvaVan.WindowService
+cd src/Nortavik.PullConnect.JalvaVan.WindowService
 dotnet run --no-build
