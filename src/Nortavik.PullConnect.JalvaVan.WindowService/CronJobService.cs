@@ -146,17 +146,17 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
         private ScheduledAction GetNextScheduledAction(DateTime baseTime)
         {
             if (baseTime.Kind == DateTimeKind.Unspecified)
-                throw new ArgumentException(@"Unknown Kind", nameof(baseTime));
+                throw new ArgumentException("Unknown Kind", nameof(baseTime));
 
             var nextPoll = _pollScheduler.GetNextOccurrence(baseTime.ToLocalTime());
 
             if (_synchronizationSchedule != null && _synchronizationScheduler != null)
             {
-                var left = _synchronizationSchedule.ScheduleOnLocalTime
+                var synchronizationBaseTime = _synchronizationSchedule.ScheduleOnLocalTime
                     ? baseTime.ToLocalTime()
                     : baseTime.ToUniversalTime();
                 
-                var nextSync = _synchronizationScheduler.GetNextOccurrence(left);
+                var nextSync = _synchronizationScheduler.GetNextOccurrence(synchronizationBaseTime);
 
                 if (nextSync.ToLocalTime() <= nextPoll)
                 {
@@ -226,9 +226,9 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
 
         private static CrontabSchedule ConvertToCrontabSchedule(string expression)
         {
-            var size = expression.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length;
+            var fieldCount = expression.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Length;
 
-            var options = new CrontabSchedule.ParseOptions {IncludingSeconds = size > 5};
+            var options = new CrontabSchedule.ParseOptions {IncludingSeconds = fieldCount > 5};
 
             return CrontabSchedule.Parse(expression, options);
         }

@@ -4,6 +4,7 @@ using Nortavik.PullConnect.JalvaVan.WindowService.Models;
 using Nortavik.PullConnect.JalvaVan.WindowService.Services;
 using Nortavik.Serialization.MessagePack;
 using Nortavik.Vastgoeddata.Identity.Shared.Configuration;
+using Nortavik.Vastgoeddata.Identity.Shared.Configuration.Options;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
@@ -21,10 +22,7 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
     {
         public static Task Main(string[] args)
         {
-            var builder = CreateHostBuilder(args);
-            var host = builder.Build();
-
-            return host.RunAsync();
+            return CreateHostBuilder(args).Build().RunAsync();
         }
 
         public static IHostBuilder CreateHostBuilder(string[] args)
@@ -51,8 +49,7 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
             services.Configure<PullConnectSettings>(opt => configuration.Bind("PullConnect", opt));
             services.Configure<JalvaVanSettings>(opt => configuration.Bind("JalvaVan", opt));
 
-            services.AddSingleton<Microsoft.Extensions.Options.IConfigureOptions<Nortavik.Vastgoeddata.Identity.Shared.Configuration.Options.IdentityServerOptions>,
-                IdentityServerOptionsConfigurator>();
+            services.AddSingleton<IConfigureOptions<IdentityServerOptions>, IdentityServerOptionsConfigurator>();
 
             var retryPolicyFactory = new RetryPolicyFactory();
 
@@ -62,7 +59,7 @@ namespace Nortavik.PullConnect.JalvaVan.WindowService
 
             services.AddMemoryCache();
 
-            services.AddVastgoeddataTokenService(configuration, "IdentityServerOptions");
+            services.AddVastgoeddataTokenService(configuration, TokenServiceMiddleware.DefaultSection);
 
             services.AddMessagePackSerializers();
 

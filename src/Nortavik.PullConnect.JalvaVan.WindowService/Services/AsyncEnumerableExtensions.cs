@@ -15,12 +15,12 @@ public static class AsyncEnumerableExtensions
         }
     }
 
-    private static async IAsyncEnumerable<T> YieldPartElements<T>(IAsyncEnumerator<T> source, int batchSize,
+    private static async IAsyncEnumerable<T> YieldPartElements<T>(IAsyncEnumerator<T> source, int remainingCount,
         [EnumeratorCancellation] CancellationToken cancellationToken)
     {
         yield return source.Current;
 
-        for (var i = 0; i < batchSize && await source.MoveNextAsync().ConfigureAwait(false); i++)
+        for (var i = 0; i < remainingCount && await source.MoveNextAsync().ConfigureAwait(false); i++)
         {
             yield return source.Current;
         }

@@ -54,9 +54,7 @@ public class JalvaVanRepository
             var values = new object[reader.FieldCount];
             reader.GetValues(values);
 
-            var record = new SqlViewRecord(values);
-
-            yield return record;
+            yield return new SqlViewRecord(values);
         }
     }
 

@@ -16,14 +16,12 @@ public class RetryPolicyFactory
     
     public IAsyncPolicy<HttpResponseMessage> CreateRetryAsync(int retryCount)
     {
-        var retryPolicy = Policy<HttpResponseMessage>
+        return Policy<HttpResponseMessage>
             .Handle<Exception>(_retryStrategy.RetryFor)
-            .WaitAndRetryAsync(retryCount, GetExponentialBackupDuration);
-
-        return retryPolicy;
+            .WaitAndRetryAsync(retryCount, GetExponentialBackoffDuration);
     }
 
-    internal TimeSpan GetExponentialBackupDuration(int retryAttempt)
+    internal TimeSpan GetExponentialBackoffDuration(int retryAttempt)
     {
         if (retryAttempt <= 0)
             throw new ArgumentOutOfRangeException(nameof(retryAttempt));
@@ -33,9 +31,8 @@ public class RetryPolicyFactory
             (int)(DeltaBackOff.TotalMilliseconds * 1.2));
 
         milliseconds = Math.Min(milliseconds, MaximumInterval.TotalMilliseconds);
-        var result = TimeSpan.FromMilliseconds(milliseconds);
 
-        return result;
+        return TimeSpan.FromMilliseconds(milliseconds);
     }
 
 }

@@ -14,7 +14,7 @@ public class SqlViewUploader
 {
     private readonly IMessagePackNativeCompressionSerializer _compressionSerializer;
     private readonly ILogger<SqlViewUploader> _logger;
-    private readonly Newtonsoft.Json.JsonSerializer _jsonSerializer;
+    private readonly JsonSerializer _jsonSerializer;
 
     public SqlViewUploader(IMessagePackNativeCompressionSerializer compressionSerializer,
         ILogger<SqlViewUploader> logger, 
@@ -72,7 +72,7 @@ public class SqlViewUploader
             statistics.RecordCount += subRecordset.Count;
             statistics.SubSetCount++;
             subRecordSetIndex++;
-        };
+        }
         
         _logger.LogInformation("finished uploading batch {BatchId}, context {Context} for {RecordCount} records.", batchId, configuration.Context, statistics.RecordCount);
 
