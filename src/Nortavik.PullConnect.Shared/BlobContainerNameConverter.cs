@@ -13,7 +13,7 @@ namespace Nortavik.PullConnect.Shared
             if (string.IsNullOrWhiteSpace(customerId))
                 throw new ArgumentException("Value cannot be null or whitespace.", nameof(customerId));
 
-            return $"customer-{customerId}";
+            return PullConnectConstants.Blobs.ContainerPrefix + customerId;
         }
 
         public static bool TryGetCustomer(Uri blobPath, out string customerId)
@@ -51,7 +51,7 @@ namespace Nortavik.PullConnect.Shared
             }
 
             customerId = null;
-            return customerId is { };
+            return false;
         }
     }
 }

@@ -4,16 +4,16 @@ namespace Nortavik.PullConnect.Shared
 {
     public static class PullConnectBlobTags
     {
-        public static bool TryCreate(BlobTimeToLive timeToLife, out KeyValuePair<string, string> ttlTag)
+        public static bool TryCreate(BlobTimeToLive timeToLive, out KeyValuePair<string, string> ttlTag)
         {
-            if (timeToLife == BlobTimeToLive.None)
+            if (timeToLive == BlobTimeToLive.None)
             {
                 ttlTag = default;
                 return false;
             }
             else
             {
-                ttlTag = new KeyValuePair<string, string>("TimeToLive", timeToLife.ToString("G"));
+                ttlTag = new KeyValuePair<string, string>("TimeToLive", timeToLive.ToString("G"));
                 return true;
             }
         }

@@ -4,7 +4,7 @@ namespace Nortavik.PullConnect.Shared.Bag
     {
         public static class Queues
         {
-            public const string BagStartSync = $"bag-start-sync";
+            public const string BagStartSync = "bag-start-sync";
             public const string BagMutatiesDownloadedAndProcessed = "bag-mutaties-downloaded-and-processed";
         }
 

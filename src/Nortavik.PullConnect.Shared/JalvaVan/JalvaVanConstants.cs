@@ -38,7 +38,7 @@ namespace Nortavik.PullConnect.Shared.JalvaVan
             public const string Section = PullConnectConstants.Configuration.PathPrefix + "JalvaVan";
             private const string PathSeparator = ":";
             private const string PathPrefix = Section + PathSeparator;
-            public const string TemporaryDataCleanUpSection = Section + ":TemporaryDataCleanUp";
+            public const string TemporaryDataCleanUpSection = PathPrefix + "TemporaryDataCleanUp";
             public const string TemporaryDataCleanupSchedule = TemporaryDataCleanUpSection + ":Schedule";
         }
     }

@@ -25,7 +25,7 @@ namespace Nortavik.PullConnect.Shared.Sam
 
         public static class Queues
         {
-            public const string SamStartSync = $"sam-start-sync";
+            public const string SamStartSync = "sam-start-sync";
             public const string SamGetExport = "sam-get-export";
             public const string CleanupTemporaryData = "sam-cleanup-temporary-data";
         }
