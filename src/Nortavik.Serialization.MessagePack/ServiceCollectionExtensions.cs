@@ -11,8 +11,8 @@ namespace Nortavik.Serialization.MessagePack
         private static readonly object SyncLock = new();
         private static bool MessagePackStaticCompositeResolverInitialized = false;
         private static readonly PipeOptions DefaultPipeOptions = new(
-            pauseWriterThreshold: 1 << 22,
-            resumeWriterThreshold: 1 << 21,
+            pauseWriterThreshold: Constants.FourMB,
+            resumeWriterThreshold: Constants.TwoMB,
             useSynchronizationContext: false);
 
         public static IServiceCollection AddMessagePackSerializers(

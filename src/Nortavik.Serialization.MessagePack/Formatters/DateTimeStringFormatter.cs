@@ -10,7 +10,6 @@ public sealed class DateTimeStringFormatter : IMessagePackFormatter<DateTime>
 
     private DateTimeStringFormatter()
     {
-        ;
     }
 
     public void Serialize(

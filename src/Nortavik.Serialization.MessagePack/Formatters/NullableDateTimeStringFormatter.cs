@@ -10,7 +10,6 @@ public sealed class NullableDateTimeStringFormatter : IMessagePackFormatter<Date
 
     private NullableDateTimeStringFormatter()
     {
-        ;
     }
 
     public void Serialize(

@@ -31,18 +31,18 @@ namespace Nortavik.Serialization.MessagePack.Internals
             _messagePackSerializerOptions = messagePackSerializerOptions;
         }
 
-        public override string MediaType => "application/msgpack";
+        public override string MediaType => Constants.MessagePackMediaType;
 
-        public override string Encoding => "br";
+        public override string Encoding => Constants.BrotliEncoding;
 
-        public override string FileExtension => ".bin.br";
+        public override string FileExtension => Constants.MessagePackFileExtension + Constants.BrotliFileExtension;
 
         public override Task<object?> Deserialize(Stream source, Type type, CancellationToken cancellationToken = default)
         {
-            return Deserialize(source, type, 2097152, cancellationToken);
+            return Deserialize(source, type, Constants.TwoMB, cancellationToken);
         }
 
-        public async Task<object?> Deserialize(Stream source, Type type, int decompressedSizeHint = 2097152, CancellationToken cancellationToken = default)
+        public async Task<object?> Deserialize(Stream source, Type type, int decompressedSizeHint = Constants.TwoMB, CancellationToken cancellationToken = default)
         {
             if (type == null)
                 throw new ArgumentNullException(nameof(type));
@@ -51,7 +51,7 @@ namespace Nortavik.Serialization.MessagePack.Internals
                 throw new ArgumentNullException(nameof(source));
 
             if (source.Length == 0)
-                return await Task.FromResult<object?>(null).ConfigureAwait(false);
+                return null;
 
             using MemoryStream decompressedStream = new(decompressedSizeHint);
             await BrotliDecompressToStream(source, decompressedStream, cancellationToken).ConfigureAwait(false);

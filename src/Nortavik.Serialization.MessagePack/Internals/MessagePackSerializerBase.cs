@@ -15,9 +15,9 @@ namespace Nortavik.Serialization.MessagePack.Internals
             _messagePackSerializerOptions = messagePackSerializerOptions;
         }
 
-        public override string MediaType => "application/msgpack";
+        public override string MediaType => Constants.MessagePackMediaType;
 
-        public override string FileExtension => ".bin";
+        public override string FileExtension => Constants.MessagePackFileExtension;
 
         public override object? Deserialize(Stream source, Type type)
         {
