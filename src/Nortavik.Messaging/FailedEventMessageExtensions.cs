@@ -31,13 +31,13 @@ namespace Nortavik.Messaging
 
 			current.DataType = exception.GetType().Name;
 			List<Exception> exceptions = new List<Exception>();
-			Exception setter = exception;
+			Exception link = exception;
 
 			do
 			{
-				exceptions.Add(setter);
-				setter = setter.InnerException;
-			} while (setter != null);
+				exceptions.Add(link);
+				link = link.InnerException;
+			} while (link != null);
 
 			current.Data = string.Join(MessageSeparator, exceptions.Select(x => x.GetType().Name + ": " + x.Message));
 

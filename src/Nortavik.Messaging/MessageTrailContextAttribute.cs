@@ -35,7 +35,7 @@ namespace Nortavik.Messaging
         {
             if (string.IsNullOrEmpty(name))
             {
-                throw new ArgumentException($"Value cannot be null or empty.", nameof(name));
+                throw new ArgumentException("Value cannot be null or empty.", nameof(name));
             }
 
             if (flowType == null)
@@ -45,7 +45,7 @@ namespace Nortavik.Messaging
 
             if (!flowType.IsEnum)
             {
-                throw new ArgumentOutOfRangeException(nameof(flowType), flowType, $"Value is not an enumeration.");
+                throw new ArgumentOutOfRangeException(nameof(flowType), flowType, "Value is not an enumeration.");
             }
 
             Name = name;
@@ -79,7 +79,7 @@ namespace Nortavik.Messaging
 
             if (FlowType != enumType)
             {
-                string message = string.Format($"Value is of type '{enumType}' which does not equal the {nameof(FlowType)} '{FlowType}'.");
+                string message = $"Value is of type '{enumType}' which does not equal the {nameof(FlowType)} '{FlowType}'.";
                 throw new ArgumentOutOfRangeException(nameof(flowId), flowId, message);
             }
         }
