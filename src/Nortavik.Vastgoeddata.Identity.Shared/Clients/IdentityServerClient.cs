@@ -117,15 +117,13 @@ namespace Nortavik.Vastgoeddata.Identity.Shared.Clients
             }
 
             using var response = await _httpClient.SendAsync(request, HttpCompletionOption.ResponseHeadersRead).ConfigureAwait(false);
+            response.EnsureSuccessStatusCode();
+            using var responseStream = await response.Content.ReadAsStreamAsync();
+            using var sr = new StreamReader(responseStream);
+            using (var reader = new JsonTextReader(sr))
             {
-                response.EnsureSuccessStatusCode();
-                using var responseStream = await response.Content.ReadAsStreamAsync();
-                using var sr = new StreamReader(responseStream);
-                using (var reader = new JsonTextReader(sr))
-                {
-                    var serializer = new JsonSerializer();
-                    return serializer.Deserialize<T>(reader);
-                }
+                var serializer = new JsonSerializer();
+                return serializer.Deserialize<T>(reader);
             }
         }
     }

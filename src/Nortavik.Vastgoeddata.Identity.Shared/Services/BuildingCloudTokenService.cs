@@ -61,7 +61,7 @@ namespace Nortavik.Vastgoeddata.Identity.Shared.Services
                 var vastgoeddataTokenResult = await _vastgoeddataTokenService.GetIdentityServerToken().ConfigureAwait(false);
                 if (!CanGetTokenForKlantId(klantId, vastgoeddataTokenResult, out int vastgoeddataTokenKlantId))
                 {
-                    _logger.LogError($"Het vastgoeddata token is geen 'Gardavik Admin' token, en kan derhalve geen tokens voor andere klanten aanvragen.");
+                    _logger.LogError("Het vastgoeddata token is geen 'Gardavik Admin' token, en kan derhalve geen tokens voor andere klanten aanvragen.");
                     return null;
                 }
 
