@@ -49,6 +49,8 @@ public class SerializationTests
 		Assert.Equal("unit", serializer.Deserialize<Sample>(new MemoryStream(fromJson)).Name);
 		Assert.Equal(fromJson, await serializer.ConvertFromJsonAsync(new MemoryStream(Encoding.UTF8.GetBytes("{\"Name\":\"unit\",\"Values\":[1,2,3]}"))));
 		Assert.Contains("\"Values\":[1,2,3]", await serializer.ConvertToJsonForDebugAsync(new MemoryStream(await serializer.ToByteArrayAsync(Original))));
+		var longText = new string('a', 200);
+		Assert.Equal(longText, MessagePackSerializer.Deserialize<string>(serializer.ToByteArray(longText)));
 	}
 
 	public static TheoryData<Type, SerializerCompressionLevel> CompressionSerializers()

@@ -6,7 +6,7 @@ namespace Nortavik.Serialization.MessagePack.Internals
     internal class MessagePackNativeSerializer : MessagePackSerializerBase, IMessagePackNativeSerializer
     {
         public MessagePackNativeSerializer()
-            : base(MessagePackSerializerOptions.Standard.WithResolver(StaticCompositeResolver.Instance).WithCompression(MessagePackCompression.Lz4BlockArray))
+            : base(MessagePackSerializerOptions.Standard.WithResolver(StaticCompositeResolver.Instance))
         { }
     }
 }
