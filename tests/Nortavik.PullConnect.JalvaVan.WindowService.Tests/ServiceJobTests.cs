@@ -116,6 +116,7 @@ public class ServiceJobTests : IClassFixture<StandInsFixture>
 		var statistics = await container.GetBlobClient(JalvaVanBlobPathFactory.GetBatchStatisticPath(complete.BatchId, "eenheden")).DownloadContentAsync();
 		var batchStatistics = JsonConvert.DeserializeObject<JalvaVanBatchStatistics>(statistics.Value.Content.ToString());
 		Assert.Equal((10L, 3), (batchStatistics.RecordCount, batchStatistics.SubSetCount));
+		Assert.Equal(("application/json; charset=utf-8", null), (statistics.Value.Details.ContentType, statistics.Value.Details.ContentEncoding));
 		Assert.False(await container.GetBlobClient(JalvaVanBlobPathFactory.GetColumnsPath(complete.BatchId, "kapot", serializer.FileExtension)).ExistsAsync());
 	}
 

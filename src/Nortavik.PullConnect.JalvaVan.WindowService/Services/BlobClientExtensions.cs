@@ -24,8 +24,7 @@ public static class BlobClientExtensions
             HttpHeaders = new()
             {
                 // ReSharper disable once StringLiteralTypo
-                ContentEncoding = "utf-8",
-                ContentType = "application/json"
+                ContentType = "application/json; charset=utf-8"
             }
         };
 
