@@ -12,7 +12,7 @@ public class RetryPolicyFactory
 
     private readonly HttpRetryStrategy _retryStrategy = new HttpRetryStrategy();
 
-    private static readonly Random Randomizer = new Random();
+    private static readonly Random Randomizer = Random.Shared;
     
     public IAsyncPolicy<HttpResponseMessage> CreateRetryAsync(int retryCount)
     {
