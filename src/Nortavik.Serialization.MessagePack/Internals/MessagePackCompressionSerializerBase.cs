@@ -204,12 +204,14 @@ namespace Nortavik.Serialization.MessagePack.Internals
             Pipe destination,
             CancellationToken cancellationToken)
         {
+            PipeReader? pipeReader = null;
+
             try
             {
                 using BrotliStream brotliStream =
                     new(source, CompressionMode.Decompress, leaveOpen: true);
 
-                var pipeReader = PipeReader.Create(brotliStream);
+                pipeReader = PipeReader.Create(brotliStream);
 
                 while (true)
                 {
@@ -234,6 +236,9 @@ namespace Nortavik.Serialization.MessagePack.Internals
             }
             finally
             {
+                if (pipeReader != null)
+                    await pipeReader.CompleteAsync().ConfigureAwait(false);
+
                 await destination.Writer.CompleteAsync().ConfigureAwait(false);
             }
         }
